@@ -33,7 +33,7 @@ public static class Program
             foreach (string word in line.Split(' ', StringSplitOptions.RemoveEmptyEntries))
             {
                 string[] axis = word.Split('=');
-                Action click = Button(word);
+                Action click;
                 if (axis.Length == 2 && float.TryParse(axis[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float value))
                 {
                     Input.SetAxis(axis[0], value);
@@ -50,7 +50,7 @@ public static class Program
                 {
                     Engine.DrawGizmos();
                 }
-                else if (click != null)
+                else if ((click = Button(word)) != null)
                 {
                     clicks += click;
                 }
