@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// Computer car that steers toward the next child of path, runs at full torque, and brakes when too
-/// fast for the stretch of track it is on.
+/// fast for the stretch of track it is on, or for a curve, with the torque eased to 100.
 /// </summary>
 public class AIDrive : MonoBehaviour
 {
@@ -24,6 +24,7 @@ public class AIDrive : MonoBehaviour
     private List<Transform> nodes;
     private int currentNode = 0;
     private Rigidbody car;
+    private bool curveBraking;
 
     // Start is called before the first frame update
     void Start()
@@ -47,8 +48,7 @@ public class AIDrive : MonoBehaviour
     }
     private void FixedUpdate()
     {
-        // Drive runs after Steering and sets motor torque again, so the torque chosen in Steering
-        // is overwritten within the same step.
+        // Drive runs after Steering and keeps its brake and torque while it brakes for a curve.
         Steering();
         Drive();
         CheckWayPoint();
@@ -80,6 +80,7 @@ public class AIDrive : MonoBehaviour
         wheelFL.steerAngle = newSteer;
         wheelFR.steerAngle = newSteer;
         var carSpeed = car.velocity.magnitude;
+        curveBraking = false;
         // Only turns sharper than half a degree count as a curve.
         if (wheelFL.steerAngle > 0.5f || wheelFL.steerAngle < -0.5f)
         {
@@ -90,6 +91,7 @@ public class AIDrive : MonoBehaviour
                 wheelRR.brakeTorque = maxBrakeTorque;
                 wheelFL.brakeTorque = maxBrakeTorque;
                 wheelFR.brakeTorque = maxBrakeTorque;
+                curveBraking = true;
                 wheelRL.motorTorque = 100;
                 wheelRR.motorTorque = 100;
                 wheelFL.motorTorque = 100;
@@ -122,10 +124,13 @@ public class AIDrive : MonoBehaviour
     }
     private void Drive()
     {
-        wheelFL.motorTorque = maxMotorTorque;
-        wheelFR.motorTorque = maxMotorTorque;
-        wheelRL.motorTorque = maxMotorTorque;
-        wheelRR.motorTorque = maxMotorTorque;
+        if (!curveBraking)
+        {
+            wheelFL.motorTorque = maxMotorTorque;
+            wheelFR.motorTorque = maxMotorTorque;
+            wheelRL.motorTorque = maxMotorTorque;
+            wheelRR.motorTorque = maxMotorTorque;
+        }
         // Above topSpeed the speed is clamped and the per-curve brake checks are skipped for that
         // step, so the brake torque from the previous step is kept.
         if (car.velocity.magnitude > topSpeed) //topSpeed check
@@ -134,9 +139,9 @@ public class AIDrive : MonoBehaviour
         }
         else
         {
-            // Each node range below gets its own km/h limit; a node outside every range never
-            // brakes. The ranges assume the path keeps its current node count and order.
-            bool braking = false;
+            // Each node range below gets its own km/h limit; outside every range only a curve over
+            // crizeSpeed brakes. The ranges assume the path keeps its current node count and order.
+            bool braking = curveBraking;
             //singoli controlli per ogni curva al fine di nodi (su unity) da parte dell'auto
             //curva di nodi [0,4)
             if(currentNode>= 0 && currentNode < 4)

@@ -131,17 +131,19 @@ public class GameTests
         Transform[] nodes = Nodes();
         WheelCollider[] wheels = { ai.wheelFL, ai.wheelFR, ai.wheelRL, ai.wheelRR };
         Action<float> setKmH = kmH => body.velocity = ai.transform.rotation * Vector3.forward * (kmH / 3.6f);
+        Action<int, float> face = (node, turn) => ai.transform.rotation = Quaternion.LookRotation(nodes[node].position - ai.transform.position) * Quaternion.Euler(0, turn, 0);
         Engine.Frame();
 
         // Node 1, the next, 45 degrees to one side gives sin(45) * steerAngle toward it.
         foreach (float turn in new[] { -45f, 45f })
         {
-            ai.transform.rotation = Quaternion.LookRotation(nodes[1].position - ai.transform.position) * Quaternion.Euler(0, turn, 0);
+            face(1, turn);
             Engine.Frame();
             Assert.Equal(-turn / 45 * 21.2f, ai.wheelFL.steerAngle, 0.1f);
         }
 
         // Node 1 is in the range [0, 4), braked over 230 km/h.
+        face(1, 0);
         setKmH(240);
         Engine.Frame();
         Assert.All(wheels, wheel => Assert.Equal(ai.maxBrakeTorque, wheel.brakeTorque));
@@ -149,15 +151,20 @@ public class GameTests
         Engine.Frame();
         Assert.All(wheels, wheel => Assert.Equal(0, wheel.brakeTorque));
 
-        // Reaching nodes 1 to 11 makes node 12, outside every range, the next.
+        // Reaching nodes 1 to 11 makes node 12, outside every range, the next: braked only in a curve,
+        // with torque 100.
         for (int i = 1; i < 12; i++)
         {
             ai.transform.position = nodes[i].position + Vector3.up * 0.5f;
             Engine.Frame();
         }
+        face(12, 0);
         setKmH(240);
         Engine.Frame();
         Assert.All(wheels, wheel => Assert.Equal(0, wheel.brakeTorque));
+        face(12, 45);
+        Engine.Frame();
+        Assert.All(wheels, wheel => Assert.Equal((ai.maxBrakeTorque, 100f), (wheel.brakeTorque, wheel.motorTorque)));
 
         setKmH(400);
         Engine.Frame();
