@@ -79,7 +79,6 @@ public class AIDrive : MonoBehaviour
         float newSteer = (relativeVector.x / relativeVector.magnitude) * steerAngle;
         wheelFL.steerAngle = newSteer;
         wheelFR.steerAngle = newSteer;
-        var carSpeed = car.velocity.magnitude;
         curveBraking = false;
         // Only turns sharper than half a degree count as a curve.
         if (wheelFL.steerAngle > 0.5f || wheelFL.steerAngle < -0.5f)
